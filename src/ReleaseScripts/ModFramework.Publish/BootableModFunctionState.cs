@@ -1,0 +1,9 @@
+namespace ModFrameworkNs.Publish
+{
+    public enum BootableModFunctionState
+    {
+        NotInitialized,
+        NotEnabled,
+        Enabled,
+    }
+}

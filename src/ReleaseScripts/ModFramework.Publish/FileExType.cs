@@ -1,0 +1,8 @@
+namespace ModFrameworkNs.Publish
+{
+    public enum FileExType
+    {
+        Any,
+        Image,
+    }
+}

@@ -1,0 +1,9 @@
+namespace ModFrameworkNs.Publish
+{
+    public interface IBootableModFunction : IModFunction
+    {
+        BootableModFunctionState State { get; }
+        void Enable();
+        void Disable();
+    }
+}

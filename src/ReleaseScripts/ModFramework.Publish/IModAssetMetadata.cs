@@ -1,0 +1,8 @@
+namespace ModFrameworkNs.Publish
+{
+    public interface IModAssetMetadata
+    {
+        IModAssetDescription Description { get; }
+        bool IsValid { get; }
+    }
+}

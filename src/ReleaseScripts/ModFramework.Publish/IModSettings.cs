@@ -1,0 +1,7 @@
+namespace ModFrameworkNs.Publish
+{
+    public interface IModSettings
+    {
+        IModSettingBlock RegisterSettingBlock(string name);
+    }
+}

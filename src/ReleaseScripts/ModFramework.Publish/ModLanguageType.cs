@@ -1,0 +1,36 @@
+namespace ModFrameworkNs.Publish
+{
+    public enum ModLanguageType
+    {
+        schinese,
+        tchinese,
+        english,
+        arabic,
+        bulgarian,
+        czech,
+        danish,
+        dutch,
+        finnish,
+        french,
+        german,
+        greek,
+        hungarian,
+        indonesian,
+        italian,
+        japanese,
+        koreana,
+        norwegian,
+        polish,
+        portuguese,
+        brazilian,
+        romanian,
+        russian,
+        spanish,
+        latam,
+        swedish,
+        thai,
+        turkish,
+        ukrainian,
+        vietnamese,
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace ModFrameworkNs.Publish
+{
+    [Serializable]
+    public sealed class ScriptModAssetMetadata : ModAssetBasicMetadata
+    {
+        public string Entry;
+    }
+}
