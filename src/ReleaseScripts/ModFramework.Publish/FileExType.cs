@@ -4,5 +4,7 @@ namespace ModFrameworkNs.Publish
     {
         Any,
         Image,
+        Sprite,
+        File,
     }
 }
