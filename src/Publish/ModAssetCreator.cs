@@ -41,7 +41,7 @@ namespace ModFrameworkNs.Publish
     /// <summary>
     /// Mod资源Creator
     /// </summary>
-    public abstract class ModAssetCreator<TAsset> : IModAssetCreator<TAsset>, IModAssetCreator, IModAssetCreatorCloneSupport where TAsset : ModAssetBase
+    public abstract class ModAssetCreator<TAsset> : IModAssetCreator<TAsset>, IModAssetCreator, IModAssetCreatorCloneSupport, IModAssetBasicEditor where TAsset : ModAssetBase
     {
         /// <summary>
         /// 资源所在的MOD

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 namespace ModFrameworkNs.Publish
@@ -8,15 +9,32 @@ namespace ModFrameworkNs.Publish
     {
         public static void Reset(ModAssetBase modAsset, object obj)
         {
+            foreach (var (property, attribute) in GetHandles(obj))
+                attribute.Reset(modAsset, property, obj);
         }
 
         public static void Save(ModAssetBase modAsset, object obj)
         {
+            foreach (var (property, attribute) in GetHandles(obj))
+                attribute.Save(modAsset, property, obj);
         }
 
         public static bool CheckConfigValid(ModAssetBase modAsset, object obj)
         {
+            foreach (var (property, attribute) in GetHandles(obj))
+                if (!attribute.CheckConfigValid(modAsset, property, obj))
+                    return false;
             return true;
+        }
+
+        /// <summary>
+        /// 公共实例属性上的每个处理特性
+        /// </summary>
+        private static IEnumerable<(PropertyInfo, ModAssetCreatorHandleAttribute)> GetHandles(object obj)
+        {
+            foreach (var property in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+                foreach (var attribute in property.GetCustomAttributes<ModAssetCreatorHandleAttribute>())
+                    yield return (property, attribute);
         }
 
         public static void GetFileNames(ModAssetBase modAsset, string searchPattern,
