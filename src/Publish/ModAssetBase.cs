@@ -273,7 +273,7 @@ namespace ModFrameworkNs.Publish
             {
                 return false;
             }
-            if (fileName.Contains(":"))
+            if (fileName.Contains(":") || Path.IsPathRooted(fileName))
             {
                 return false;
             }
