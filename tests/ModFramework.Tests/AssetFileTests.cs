@@ -82,6 +82,7 @@ namespace ModFramework.Tests
             Assert.False(IsValidPath(asset, "in.png", ".jpg"));
             Assert.True(IsValidPath(asset, "any.png", FileExType.Image));
             Assert.False(IsValidPath(asset, "in.jpg", FileExType.Image));
+            Assert.True(IsValidPath(asset, "any.png", FileExType.Sprite));
             Assert.True(IsValidPath(asset, "in.png", FileExType.File) && IsValidPath(asset, outside, FileExType.File));
             Assert.False(IsValidPath(asset, "none.png", FileExType.File));
 
@@ -99,6 +100,8 @@ namespace ModFramework.Tests
 
             Assert.Equal(asset.GetFilePath("copy.png"), TryCopyFileToLocal(asset, outside, "copy.png"));
             Assert.Equal("out.png", CopyFileToLocalByFileName(asset, outside));
+            Assert.Equal("out.png", CopyFileToLocalByFileName(asset, outside));
+            Assert.Equal("out.png", CopyFileToLocalByFileName(asset, outside, "old.png"));
             Assert.Equal(asset.GetFilePath("out.png"), TryCopyFileToLocalByFileName(asset, outside, out var fileName));
             Assert.Equal("out.png", fileName);
             Assert.Null(TryCopyFileToLocal(asset, "missing.png", "copy.png"));

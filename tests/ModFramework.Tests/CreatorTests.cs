@@ -29,6 +29,9 @@ namespace ModFramework.Tests
             Assert.True(File.Exists(Path.Combine(asset.Folder, "Texture.png")));
             Assert.Equal("Texture.png", creator.TexturePath);
             Assert.True(ModAssetCreatorHandleUtil.CheckConfigValid(asset, creator));
+            creator.TexturePath = WritePng(Path.Combine(NewFolder(), "other.png"), 2, 2);
+            creator.Save();
+            Assert.Equal(2, asset.LoadImage("Texture.png").width);
 
             IModAssetBasicEditor editor = new TextureAsset.Creator();
             ((IModAssetCreator)editor).Reset(mod, asset);

@@ -69,6 +69,7 @@ namespace ModFramework.Tests
             function.Enable();
             function.Dispose();
             Assert.Equal(BootableModFunctionState.NotInitialized, function.State);
+            Assert.Empty(function.Dict);
 
             var plain = new PlainFunction();
             plain.Init(context);

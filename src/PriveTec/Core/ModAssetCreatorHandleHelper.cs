@@ -95,7 +95,7 @@ namespace ModFrameworkNs.Publish
             switch (fileExType)
             {
                 case FileExType.Sprite:
-                    break;
+                    goto case FileExType.Image;
 
                 case FileExType.Image:
                     if (Path.GetExtension(path) == ".png")
@@ -157,7 +157,7 @@ namespace ModFrameworkNs.Publish
             if (!File.Exists(currentPath)) //还原成默认名称文件
                 return null;
 
-            File.Copy(currentPath, modAsset.GetFilePath(fileName) ?? "");
+            File.Copy(currentPath, modAsset.GetFilePath(fileName) ?? "", true);
             return fileName;
         }
 
@@ -197,7 +197,7 @@ namespace ModFrameworkNs.Publish
                 return default;
 
             var newPath = Path.GetFileName(currentPath);
-            File.Copy(currentPath, modAsset.GetFilePath(newPath) ?? "");
+            File.Copy(currentPath, modAsset.GetFilePath(newPath) ?? "", true);
             return newPath;
         }
 
@@ -217,7 +217,7 @@ namespace ModFrameworkNs.Publish
                 return default;
 
             var newPath = Path.GetFileName(currentPath);
-            File.Copy(currentPath, modAsset.GetFilePath(newPath) ?? "");
+            File.Copy(currentPath, modAsset.GetFilePath(newPath) ?? "", true);
             return newPath;
         }
 

@@ -86,7 +86,7 @@ namespace ModFrameworkNs.Publish
                 return;
 
             if (state == BootableModFunctionState.Enabled)
-                OnDisable();
+                Disable();
 
             state = BootableModFunctionState.NotInitialized;
             usedModAssetDicts.Clear();
