@@ -421,13 +421,13 @@ namespace ModFrameworkNs.Publish
             var temp = new RenderTexture(width, height, 24);
             RenderTexture.active = temp;
             UnityEngine.Graphics.Blit(originalTexture, temp);
-            Texture2D blackbgTexture = new(width, height, originalTexture.format, false);
-            blackbgTexture.ReadPixels(new(0, 0, width, height), 0, 0);
-            blackbgTexture.Apply();
-            blackbgTexture.filterMode = FilterMode.Point;
+            Texture2D resizedTexture = new(width, height, originalTexture.format, false);
+            resizedTexture.ReadPixels(new(0, 0, width, height), 0, 0);
+            resizedTexture.Apply();
+            resizedTexture.filterMode = FilterMode.Point;
             RenderTexture.active = null;
             temp.Release();
-            return blackbgTexture;
+            return resizedTexture;
         }
 
         public Sprite LoadIcon(string fileName, Sprite defaultSprite = null)

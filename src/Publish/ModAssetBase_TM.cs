@@ -170,13 +170,13 @@ namespace ModFrameworkNs.Publish
                 RenderTexture temp = new(32, 32, 24);
                 RenderTexture.active = temp;
                 Graphics.Blit(originalTexture, temp);
-                Texture2D blackbgTexture = new(32, 32, TextureFormat.RGBA32, false);
-                blackbgTexture.ReadPixels(new Rect(0, 0, 32, 32), 0, 0);
-                blackbgTexture.Apply();
-                blackbgTexture.filterMode = FilterMode.Point;
+                Texture2D iconTexture = new(32, 32, TextureFormat.RGBA32, false);
+                iconTexture.ReadPixels(new Rect(0, 0, 32, 32), 0, 0);
+                iconTexture.Apply();
+                iconTexture.filterMode = FilterMode.Point;
                 RenderTexture.active = null;
                 temp.Release();
-                SaveIcon(blackbgTexture);
+                SaveIcon(iconTexture);
             }
 
             /// <summary>

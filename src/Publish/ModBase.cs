@@ -57,14 +57,14 @@ namespace ModFrameworkNs.Publish
 
         public void GetTags(System.Collections.Generic.List<string> outputTags)
         {
-            System.Collections.Generic.HashSet<string> dic = new();
+            System.Collections.Generic.HashSet<string> addedTags = new();
             var selfTags = Metadata.Tags;
 
             if (selfTags != null && selfTags.Length > 0)
             {
                 foreach (var tag in selfTags)
                 {
-                    if (dic.Add(tag))
+                    if (addedTags.Add(tag))
                     {
                         outputTags.Add(tag);
                     }
@@ -75,7 +75,7 @@ namespace ModFrameworkNs.Publish
 
             foreach (var assetInfo in list)
             {
-                if (dic.Add(assetInfo.AssetType))
+                if (addedTags.Add(assetInfo.AssetType))
                 {
                     outputTags.Add(assetInfo.AssetType);
                 }

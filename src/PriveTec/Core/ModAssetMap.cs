@@ -29,13 +29,13 @@ namespace ModFrameworkNs.Publish
         /// </summary>
         public bool TryGetModAsset(in TMapping mapping, out TModAsset modAsset)
         {
-            if (!mapDict.TryGetValue(mapping, out var assetGuidMapping))
+            if (!mapDict.TryGetValue(mapping, out var modAssetLocation))
             {
                 modAsset = default;
                 return false;
             }
 
-            return modAssetDict.TryGetValue(assetGuidMapping, out modAsset);
+            return modAssetDict.TryGetValue(modAssetLocation, out modAsset);
         }
 
         /// <summary>
@@ -49,9 +49,9 @@ namespace ModFrameworkNs.Publish
         /// <summary>
         /// 尝试获取模组资源
         /// </summary>
-        public bool TryGetModAsset(in ModAssetLocationMapping<TMapping> modAssetGuidMapping, out TModAsset modAsset)
+        public bool TryGetModAsset(in ModAssetLocationMapping<TMapping> modAssetLocationMapping, out TModAsset modAsset)
         {
-            return modAssetDict.TryGetValue(modAssetGuidMapping.ModAssetLocation, out modAsset);
+            return modAssetDict.TryGetValue(modAssetLocationMapping.ModAssetLocation, out modAsset);
         }
 
         /// <summary>
@@ -97,24 +97,24 @@ namespace ModFrameworkNs.Publish
         /// <summary>
         /// 设置模组资源映射
         /// </summary>
-        public void SetMapping(in ModAssetLocationMapping<TMapping> modAssetGuidMapping)
+        public void SetMapping(in ModAssetLocationMapping<TMapping> modAssetLocationMapping)
         {
-            if (!modAssetDict.TryGetValue(modAssetGuidMapping.ModAssetLocation, out _))
+            if (!modAssetDict.TryGetValue(modAssetLocationMapping.ModAssetLocation, out _))
                 return;
 
-            mapDict[modAssetGuidMapping.Mapping] = modAssetGuidMapping.ModAssetLocation;
+            mapDict[modAssetLocationMapping.Mapping] = modAssetLocationMapping.ModAssetLocation;
         }
 
         /// <summary>
         /// 设置模组资源映射
         /// </summary>
-        public void SetMapping(IEnumerable<ModAssetLocationMapping<TMapping>> modAssetGuidMappings, Action<ModAssetLocationMapping<TMapping>, TModAsset> onSetMapping)
+        public void SetMapping(IEnumerable<ModAssetLocationMapping<TMapping>> modAssetLocationMappings, Action<ModAssetLocationMapping<TMapping>, TModAsset> onSetMapping)
         {
-            foreach (var modAssetGuidMapping in modAssetGuidMappings)
-                if (modAssetDict.TryGetValue(modAssetGuidMapping.ModAssetLocation, out var modAsset))
+            foreach (var modAssetLocationMapping in modAssetLocationMappings)
+                if (modAssetDict.TryGetValue(modAssetLocationMapping.ModAssetLocation, out var modAsset))
                 {
-                    mapDict[modAssetGuidMapping.Mapping] = modAssetGuidMapping.ModAssetLocation;
-                    onSetMapping?.Invoke(modAssetGuidMapping, modAsset);
+                    mapDict[modAssetLocationMapping.Mapping] = modAssetLocationMapping.ModAssetLocation;
+                    onSetMapping?.Invoke(modAssetLocationMapping, modAsset);
                 }
         }
 

@@ -52,10 +52,10 @@ namespace ModFrameworkNs.Publish
         public void Save(string folder)
         {
             BuilderVersion = 1;
-            var modDescData = JsonUtility.ToJson(this);
+            var json = JsonUtility.ToJson(this);
             if (!Directory.Exists(folder))
                 Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "metadata.json"), modDescData);
+            File.WriteAllText(Path.Combine(folder, "metadata.json"), json);
         }
 
         /// <summary>

@@ -235,18 +235,18 @@ namespace ModFrameworkNs.Publish
             if (factories.TryGetValue(assembly, out _))
                 return;
 
-            var creators = new List<ModFunctionFactory>();
-            factories[assembly] = creators;
-            var interfaceType = typeof(ModFunctionFactory);
+            var assemblyFactories = new List<ModFunctionFactory>();
+            factories[assembly] = assemblyFactories;
+            var factoryType = typeof(ModFunctionFactory);
             var types = assembly.GetTypes();
             foreach (var type in types)
-                if (!type.IsAbstract && !type.IsGenericType && type.IsSubclassOf(interfaceType))
+                if (!type.IsAbstract && !type.IsGenericType && type.IsSubclassOf(factoryType))
                     try
                     {
-                        if (Activator.CreateInstance(type) is not ModFunctionFactory creator)
+                        if (Activator.CreateInstance(type) is not ModFunctionFactory factory)
                             continue;
 
-                        creators.Add(creator);
+                        assemblyFactories.Add(factory);
                     }
                     catch (Exception e)
                     {
@@ -259,9 +259,9 @@ namespace ModFrameworkNs.Publish
         /// </summary>
         public static void TryCreateFunctions(IMod mod, ICollection<IModFunction> functions)
         {
-            foreach (var (_, creatorList) in factories)
-                foreach (var creator in creatorList)
-                    creator.CreateFunctions(mod, functions);
+            foreach (var (_, assemblyFactories) in factories)
+                foreach (var factory in assemblyFactories)
+                    factory.CreateFunctions(mod, functions);
         }
     }
 }
