@@ -66,7 +66,7 @@ namespace ModFrameworkNs.Publish
                 {
                     return false;
                 }
-                var metaFile = Path.Combine(modAssetFolder, "assetmetadata.json");
+                var metaFile = Path.Combine(modAssetFolder, ModConst.AssetMetadataFileName);
                 if (!File.Exists(metaFile))
                 {
                     return false;
@@ -186,7 +186,7 @@ namespace ModFrameworkNs.Publish
             {
                 if (!texture2D) return;
                 var pngData = texture2D.EncodeToPNG();
-                File.WriteAllBytes(modAsset.GetFilePath("Icon.png"), pngData);
+                File.WriteAllBytes(modAsset.GetFilePath(ModConst.IconFileName), pngData);
             }
 
             #endregion

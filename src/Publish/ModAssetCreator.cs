@@ -89,7 +89,7 @@ namespace ModFrameworkNs.Publish
             {
                 AssetName = modAsset.Metadata.Description.Name;
                 AssetGuid = modAsset.Metadata.Description.Guid;
-                IconPath = this.modAsset.GetFilePathOrEmpty("Icon.png");
+                IconPath = this.modAsset.GetFilePathOrEmpty(ModConst.IconFileName);
             }
             ModAssetCreatorHandleUtil.Reset(this.modAsset, this);
             OnReset();
@@ -134,9 +134,9 @@ namespace ModFrameworkNs.Publish
                 editableDescription.Type = AssetType;
             }
             //选择了其他图标时，复制为资源文件夹内的Icon.png
-            if (IconPath != "Icon.png" && !string.IsNullOrEmpty(IconPath) && File.Exists(IconPath) && Path.GetFullPath(IconPath) != Path.GetFullPath(modAsset.GetFilePath("Icon.png")))
+            if (IconPath != ModConst.IconFileName && !string.IsNullOrEmpty(IconPath) && File.Exists(IconPath) && Path.GetFullPath(IconPath) != Path.GetFullPath(modAsset.GetFilePath(ModConst.IconFileName)))
             {
-                File.Copy(IconPath, modAsset.GetFilePath("Icon.png"), true);
+                File.Copy(IconPath, modAsset.GetFilePath(ModConst.IconFileName), true);
             }
 
 
@@ -156,7 +156,7 @@ namespace ModFrameworkNs.Publish
         /// <param name="modAssetFolder">资源文件夹</param>
         protected virtual void SaveMetadata(string modAssetFolder)
         {
-            var metaFile = Path.Combine(modAssetFolder, "assetmetadata.json");
+            var metaFile = Path.Combine(modAssetFolder, ModConst.AssetMetadataFileName);
             var content = JsonUtility.ToJson(modAsset.Metadata);
             File.WriteAllText(metaFile, content ?? "");
         }
@@ -231,8 +231,8 @@ namespace ModFrameworkNs.Publish
             //如果没写，默认读文件夹内Icon.png
             if (string.IsNullOrEmpty(modAsset.Metadata.Description.IconName))
             {
-                iconPath = modAsset.GetFilePath("Icon.png");
-                return modAsset.LoadIcon("Icon.png");
+                iconPath = modAsset.GetFilePath(ModConst.IconFileName);
+                return modAsset.LoadIcon(ModConst.IconFileName);
             }
             var sprite = modAsset.LoadIcon(modAsset.Metadata.Description.IconName);
             if (sprite)
@@ -242,8 +242,8 @@ namespace ModFrameworkNs.Publish
             }
             else
             {
-                iconPath = modAsset.GetFilePath("Icon.png");
-                return modAsset.LoadIcon("Icon.png");
+                iconPath = modAsset.GetFilePath(ModConst.IconFileName);
+                return modAsset.LoadIcon(ModConst.IconFileName);
             }
         }
     }

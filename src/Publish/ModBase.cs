@@ -32,7 +32,7 @@ namespace ModFrameworkNs.Publish
 
         UnityEngine.Sprite LoadIcon()
         {
-            var iconFilePath = System.IO.Path.Combine(Folder, "Icon.png");
+            var iconFilePath = System.IO.Path.Combine(Folder, ModConst.IconFileName);
             if (!System.IO.File.Exists(iconFilePath))
             {
                 if (AssetHolder != null)
@@ -102,7 +102,7 @@ namespace ModFrameworkNs.Publish
         {
             this.folder = folder;
             //读取文件夹内的metadata.json
-            var metadataPath = System.IO.Path.Combine(folder, "metadata.json");
+            var metadataPath = System.IO.Path.Combine(folder, ModConst.MetadataFileName);
             metadata = ModBasicMetadata.LoadData<TMetadata>(metadataPath, out _);
         }
 

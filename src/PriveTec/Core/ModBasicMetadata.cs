@@ -55,7 +55,7 @@ namespace ModFrameworkNs.Publish
             var json = JsonUtility.ToJson(this);
             if (!Directory.Exists(folder))
                 Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "metadata.json"), json);
+            File.WriteAllText(Path.Combine(folder, ModConst.MetadataFileName), json);
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace ModFrameworkNs.Publish
         public void Init(IModContext context)
         {
             var scriptModAssets = new List<ScriptModAsset>();
-            context.Mod.AssetHolder.GetAllAssets("Script", scriptModAssets);
+            context.Mod.AssetHolder.GetAllAssets(ScriptModAsset.TypeString, scriptModAssets);
             foreach (var scriptModAsset in scriptModAssets)
             {
                 scriptModAsset.LoadFunctions();
@@ -43,7 +43,7 @@ namespace ModFrameworkNs.Publish
         {
             public override void CreateFunctions(IMod mod, ICollection<IModFunction> functions)
             {
-                if (mod.AssetHolder.HasAsset("Script"))
+                if (mod.AssetHolder.HasAsset(ScriptModAsset.TypeString))
                     functions.Add(new ScriptModFunction());
             }
         }
