@@ -71,9 +71,7 @@ namespace ModFrameworkNs.Publish
                 }
             }
 
-            var list = AssetHolder.GetAllAssetInfos();
-
-            foreach (var assetInfo in list)
+            foreach (var assetInfo in AssetHolder.GetAllAssetInfos())
             {
                 if (addedTags.Add(assetInfo.AssetType))
                 {
