@@ -99,19 +99,19 @@ namespace ModFrameworkNs.Publish
             try
             {
                 OnDispose();
-                foreach (var obj in loadedObjects)
-                {
-                    if (obj)
-                    {
-                        UnityEngine.Object.DestroyImmediate(obj, true);
-                    }
-                }
-                loadedObjects.Clear();
             }
             catch (System.Exception e)
             {
                 UnityEngine.Debug.LogError($"资源释放失败：{e}");
             }
+            foreach (var obj in loadedObjects)
+            {
+                if (obj)
+                {
+                    UnityEngine.Object.DestroyImmediate(obj, true);
+                }
+            }
+            loadedObjects.Clear();
         }
 
         protected virtual void OnInit() { }
@@ -427,6 +427,7 @@ namespace ModFrameworkNs.Publish
             resizedTexture.filterMode = FilterMode.Point;
             RenderTexture.active = null;
             temp.Release();
+            UnityEngine.Object.DestroyImmediate(temp, true);
             return resizedTexture;
         }
 

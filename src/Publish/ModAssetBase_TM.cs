@@ -176,7 +176,9 @@ namespace ModFrameworkNs.Publish
                 iconTexture.filterMode = FilterMode.Point;
                 RenderTexture.active = null;
                 temp.Release();
+                UnityEngine.Object.DestroyImmediate(temp, true);
                 SaveIcon(iconTexture);
+                UnityEngine.Object.DestroyImmediate(iconTexture, true);
             }
 
             /// <summary>

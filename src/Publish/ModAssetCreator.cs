@@ -110,15 +110,15 @@ namespace ModFrameworkNs.Publish
         /// </summary>
         public void Save()
         {
+            if (string.IsNullOrEmpty(AssetGuid))
+            {
+                AssetGuid = ModAssetDescription.NewGuid();
+            }
+
             var modAssetFolder = this.modAsset == null ? Path.Combine(mod.Folder, AssetName + AssetGuid) : modAsset.Folder;
             if (!Directory.Exists(modAssetFolder))
             {
                 Directory.CreateDirectory(modAssetFolder);
-            }
-
-            if (string.IsNullOrEmpty(AssetGuid))
-            {
-                AssetGuid = ModAssetDescription.NewGuid();
             }
 
             if (modAsset == null)
