@@ -184,6 +184,7 @@ namespace ModFrameworkNs.Publish
             if (!isInited)
                 return;
 
+            isInited = false;
             OnDispose();
         }
 
